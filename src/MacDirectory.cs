@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using Content = Contents.Content;
+using Content = alter.learning.Content;
 
 public class MacDirectory : IPlatformDirectory
 {
@@ -21,7 +21,7 @@ public class MacDirectory : IPlatformDirectory
                 return;
             }
 
-            content.DownloadedVersion = Path.GetFileNameWithoutExtension(dirPath).Split('_').Last();
+            content.DownloadedVersion = Path.GetFileName(dirPath).Split('_').Last();
 
             content.IsUpdateAvailable = content.DownloadedVersion != content.LatestVersion;
 

@@ -69,7 +69,7 @@ public class MediaCarousel : MonoBehaviour
             Singleton<APIManager>.Instance.GetRequest(imageUrl, null, onsucess =>
             {
                 OnPreviewSpawned(previewButton, ImageLoader.OnImageDownloadSuccess(onsucess));
-            }, null);
+            }, onError => OnPreviewSpawned(previewButton, null));
         }
         else if (!string.IsNullOrEmpty(videoUrl))
         {

@@ -1,3 +1,4 @@
+using alter.learning;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

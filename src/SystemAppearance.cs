@@ -53,7 +53,7 @@ public static class SystemAppearance
             }
             catch (System.Exception ex)
             {
-                Debug.LogError("Error detecting Dark Mode: " + ex.Message);
+                UnityEngine.Debug.LogError("Error detecting Dark Mode: " + ex.Message);
                 return false;
             }
         }

@@ -12,7 +12,8 @@ namespace alter.learning
     public class ContentMetadata
     {
         public List<Content> AlterGames;
-        public List<Content> Swevensville;
+        public List<Swevensville> Swevensville;
+        public Content Launcher;
         public void SortGamesByName(bool desc = false)
         {
             // Replaces the lists with new sorted copies; references held elsewhere keep the old

@@ -77,7 +77,7 @@ namespace alter.learning
             var responseString = Encoding.UTF8.GetString(response);
             _metadata = JsonConvert.DeserializeObject<ContentMetadata>(responseString);
             LauncherAutoUpdater.Instance.SetUp(_metadata);
-            _swevensvillePage.SetUp(_metadata.Swevensville);
+            _swevensvillePage.SetUp(_metadata.Swevensville[0]);
             _localDataDict = LoadLocalData();
             MergeLocalDataWithMetadata(_localDataDict);
             // Game "1" is not counted against the limit; ProcessContent marks it selected

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a Singleton that outlives a scene reload.
+/// </summary>
+public interface IPersistentSingleton
+{
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using ApiServer;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the launcher: its own data folder, a copy of the server stand-in's data served on
+/// this machine, and the start's scene driven by the host's typed commands.
+/// </summary>
+public sealed class Launcher : IDisposable
+{
+    public static readonly string Repo = FindRepo();
+    public readonly string Home = Temp();
+    public readonly string ServerData = Temp();
+    private readonly Server _server;
+
+    static Launcher()
+    {
+        Engine.RegisterScene(SceneBuilder.Build, typeof(LoginManager).Assembly);
+        Environment.SetEnvironmentVariable("PATH", Path.Combine(Repo, "stubs", "macos") + ":" + Environment.GetEnvironmentVariable("PATH"));
+    }
+
+    public Launcher(bool scene = true)
+    {
+        Environment.SetEnvironmentVariable("LAUNCHER_HOME", Home);
+        Environment.SetEnvironmentVariable("LAUNCHER_VERSION", null);
+        Environment.SetEnvironmentVariable("APPLE_INTERFACE_STYLE", null);
+        Process.Start("cp", new[] { "-a", Path.Combine(Repo, "stubs", "ApiServer", "data") + "/.", ServerData }).WaitForExit();
+        _server = new Server(ServerData, Server.ConfiguredPort());
+        _server.Start();
+        Engine.Reset();
+        if (scene) Engine.Start();
+    }
+
+    public string Data => Application.persistentDataPath;
+
+    /// <summary>A new start of the program on the same data folders.</summary>
+    public void Restart()
+    {
+        Settle();
+        Engine.Reset();
+        Engine.Start();
+    }
+
+    public void Do(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Engine.Command(command);
+            Engine.Frame();
+        }
+    }
+
+    public void Wait(float seconds) => Until(() => false, seconds);
+
+    public bool Until(Func<bool> done, float seconds = 10)
+    {
+        var clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            if (done()) return true;
+            Engine.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    public GameObject Find(string path) => GameObject.Find(path);
+    public bool Shows(string path) => Find(path) != null;
+    public string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
+    public T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
+
+    /// <summary>Logs in and waits for the explore page's games.</summary>
+    public void Login(string user = "silver", string password = null)
+    {
+        Do("type Username " + user, "type Password " + (password ?? user + "-pass"), "click LoginButton");
+        Assert.True(Until(() => Shows("ExplorePage/Items/Delta")), "the catalogue did not arrive");
+        Settle();
+    }
+
+    /// <summary>Runs frames until no request is waiting to be answered.</summary>
+    public void Settle() => Wait(0.4f);
+
+    public void Dispose()
+    {
+        Settle();
+        Engine.Reset();
+        _server.Stop();
+        Directory.Delete(Home, true);
+        Directory.Delete(ServerData, true);
+    }
+
+    private static string Temp() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "launcher-test-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    private static string FindRepo()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "Launcher.slnx"))) dir = dir.Parent;
+        return dir.FullName;
+    }
+}
