@@ -67,7 +67,8 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            if (!includeInactive && !activeInHierarchy) return default;
+            // Objects switched off on the way down are passed over; the state of the parents above is not asked.
+            if (!includeInactive && !activeSelf) return default;
             var own = GetComponent<T>();
             if (own != null) return own;
             foreach (var child in transform.children)
