@@ -74,6 +74,8 @@ public sealed class Launcher : IDisposable
     public GameObject Find(string path) => GameObject.Find(path);
     public bool Shows(string path) => Find(path) != null;
     public string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
+    /// <summary>The message of the newest pop-up on the screen.</summary>
+    public string LastPopUp() => UnityEngine.Object.FindObjectsOfType(typeof(PopUpText)).Select(p => ((PopUpText)p).GetComponentInChildren<TMP_Text>().text).LastOrDefault();
     public T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
 
     /// <summary>Logs in and waits for the explore page's games.</summary>

@@ -72,7 +72,7 @@ public class PagesTests
         Assert.False(Picked(launcher, "Bravo"));
         Assert.Equal("1 of 1 games selected", launcher.Text("ExplorePage/Info"));
         launcher.Do("click Charlie", "click GamePage/Select");
-        Assert.Equal("To select more games please upgrade your subscription", launcher.Text("PopUp(Clone)/Message"));
+        Assert.Equal("To select more games please upgrade your subscription", launcher.LastPopUp());
     }
 
     [Fact]
