@@ -82,6 +82,11 @@ public sealed class Launcher : IDisposable
     public void Login(string user = "silver", string password = null)
     {
         Do("type Username " + user, "type Password " + (password ?? user + "-pass"), "click LoginButton");
+        WaitForCatalogue();
+    }
+
+    public void WaitForCatalogue()
+    {
         Assert.True(Until(() => Shows("ExplorePage/Items/Delta")), "the catalogue did not arrive");
         Settle();
     }

@@ -42,8 +42,7 @@ public class InstallTests
         Assert.Equal("silver silver-pass", File.ReadAllText(record).Trim());
 
         launcher.Restart();
-        Assert.True(launcher.Until(() => launcher.Shows("ExplorePage/Items/Delta")));
-        launcher.Settle();
+        launcher.WaitForCatalogue();
         launcher.Do("click MyGames");
         Assert.Equal(Color.white, ColorOf(launcher, "MyGamesPage/Alpha/Play"));
     }

@@ -60,7 +60,7 @@ public class LoginTests
         using var launcher = new Launcher();
         launcher.Login();
         launcher.Restart();
-        Assert.True(launcher.Until(() => launcher.Shows("ExplorePage/Items/Alpha")));
+        launcher.WaitForCatalogue();
 
         launcher.Do("click LogOut");
         Assert.True(launcher.Until(() => launcher.Shows("LoginPanel/Username")));

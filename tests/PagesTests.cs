@@ -38,8 +38,7 @@ public class PagesTests
         Assert.True(launcher.Shows("MyGamesPage/Items/Charlie"));
 
         launcher.Restart();
-        Assert.True(launcher.Until(() => launcher.Shows("ExplorePage/Items/Delta")));
-        launcher.Settle();
+        launcher.WaitForCatalogue();
         Assert.True(Picked(launcher, "Charlie"));
         Assert.Equal("1 of 12 games selected", launcher.Text("ExplorePage/Info"));
     }

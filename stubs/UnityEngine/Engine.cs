@@ -90,9 +90,10 @@ namespace UnityEngine
         private static IEnumerable<GameObject> Tree(GameObject go) =>
             new[] { go }.Concat(go.transform.children.ToList().SelectMany(c => Tree(c.gameObject)));
 
+        // The behaviours whose activity follows the object's: its own, and those below it that are switched on.
         private static IEnumerable<MonoBehaviour> ActiveBehaviours(GameObject go) =>
-            go.activeSelf ? go.components.OfType<MonoBehaviour>().ToList()
-                .Concat(go.transform.children.ToList().SelectMany(c => ActiveBehaviours(c.gameObject))) : Enumerable.Empty<MonoBehaviour>();
+            go.components.OfType<MonoBehaviour>().ToList().Concat(go.transform.children.ToList()
+                .Where(c => c.gameObject.activeSelf).SelectMany(c => ActiveBehaviours(c.gameObject)));
 
         internal static void Added(Component c)
         {
