@@ -34,7 +34,7 @@ public sealed class Launcher : IDisposable
         Process.Start("cp", new[] { "-a", Path.Combine(Repo, "stubs", "ApiServer", "data") + "/.", ServerData }).WaitForExit();
         _server = new Server(ServerData, Server.ConfiguredPort());
         _server.Start();
-        Engine.Reset();
+        NewProcess();
         if (scene) Engine.Start();
     }
 
@@ -44,8 +44,16 @@ public sealed class Launcher : IDisposable
     public void Restart()
     {
         Settle();
-        Engine.Reset();
+        NewProcess();
         Engine.Start();
+    }
+
+    /// <summary>What the end of the process clears: the scene, and the singletons' quitting flags.</summary>
+    private static void NewProcess()
+    {
+        Engine.Reset();
+        foreach (var type in typeof(LoginManager).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(Singleton<>)))
+            type.BaseType.GetField("_isApplicationQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
     }
 
     public void Do(params string[] commands)
