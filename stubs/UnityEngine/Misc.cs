@@ -17,7 +17,6 @@ namespace UnityEngine
         /// <summary>As on macOS, the Contents folder of the running .app (LAUNCHER_DATA_PATH).</summary>
         public static string dataPath => Environment.GetEnvironmentVariable("LAUNCHER_DATA_PATH") ?? Path.Combine(Home, "Launcher.app", "Contents");
         public static string version => Environment.GetEnvironmentVariable("LAUNCHER_VERSION") ?? "1.0";
-        public static bool isPlaying => !Engine.quit;
         public static event Action quitting;
         public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
         public static void Quit() => Engine.Quit();
@@ -59,7 +58,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value.ToString("R", CultureInfo.InvariantCulture));
         public static int GetInt(string key, int defaultValue = 0) => Get(key) is string v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void Save()
         {
             Directory.CreateDirectory(Application.Home);
@@ -117,7 +115,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
