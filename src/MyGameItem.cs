@@ -351,7 +351,7 @@ public class MyGameItem : MonoBehaviour
     {
 
         FindObjectOfType<HeaderPannel>().GetLastActiveTab().SetActive(false);
-        _singleGamepage.Setup(_content, null, this);
+        _singleGamepage.Setup(_content, _exploreItem, this);
 
     }
     public bool IsDownloaded()

@@ -91,8 +91,6 @@ public class SingleGamepage : MonoBehaviour
         {
             ShowConfirmationPopup("Do you want to add " + _content.GameName + " to your subscription?.", "Note: Games can't be changed until the subscription renews.", () =>
             {
-                // _exploreItem is null when the page was opened from the my-games list, so
-                // confirming there throws.
                 _exploreItem.ForceToggleOn();
                 Debug.Log("Add selected game");
                 _selectButton.image.color = _disableColor;

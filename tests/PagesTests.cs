@@ -62,6 +62,21 @@ public class PagesTests
     }
 
     [Fact]
+    public void APickFromTheGamePageOfAnInstalledUnpickedGamesRow()
+    {
+        using var launcher = new Launcher();
+        string installed = Path.Combine(launcher.Data, "Bravo_2.1");
+        System.Diagnostics.Process.Start("cp", new[] { "-a", Path.Combine(launcher.ServerData, "games", "Bravo_2.1"), installed }).WaitForExit();
+        launcher.Get<PlatformDirectoryManager>().AddOrUpdateGameDownloadPath("3", installed);
+        launcher.Login();
+        launcher.Do("click MyGames", "click MyGamesPage/Bravo/Open", "click GamePage/Select", "click Yes");
+        Assert.Equal("selected", launcher.Text("GamePage/Select/Label"));
+        launcher.Do("click GamePage/Close", "click Explore");
+        Assert.True(Picked(launcher, "Bravo"));
+        Assert.Equal("3+", SavedPicks(launcher));
+    }
+
+    [Fact]
     public void PicksPastTheLimitAreRefused()
     {
         using var launcher = new Launcher();
