@@ -86,6 +86,15 @@ public sealed class Launcher : IDisposable
     public string LastPopUp() => UnityEngine.Object.FindObjectsOfType(typeof(PopUpText)).Select(p => ((PopUpText)p).GetComponentInChildren<TMP_Text>().text).LastOrDefault();
     public T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
 
+    /// <summary>Puts a served game folder into the data folder and records it, as the installer would; gives its path.</summary>
+    public string Install(string folder, string gameNumber)
+    {
+        string installed = Path.Combine(Data, folder);
+        Process.Start("cp", new[] { "-a", Path.Combine(ServerData, "games", folder), installed }).WaitForExit();
+        Get<PlatformDirectoryManager>().AddOrUpdateGameDownloadPath(gameNumber, installed);
+        return installed;
+    }
+
     /// <summary>Logs in and waits for the explore page's games.</summary>
     public void Login(string user = "silver", string password = null)
     {

@@ -64,9 +64,7 @@ public class InstallTests
     public void TheGamePageUpdatesAnOlderVersionAndRunsTheNewOne()
     {
         using var launcher = new Launcher();
-        string old = Path.Combine(launcher.Data, "Delta_1.0");
-        System.Diagnostics.Process.Start("cp", new[] { "-a", Path.Combine(launcher.ServerData, "games", "Delta_1.0"), old }).WaitForExit();
-        launcher.Get<PlatformDirectoryManager>().AddOrUpdateGameDownloadPath("4", old);
+        string old = launcher.Install("Delta_1.0", "4");
         File.WriteAllText(Path.Combine(launcher.Data, "silver_localContentData.json"), "{\"LocalContents\":[{\"GameNumber\":\"4\",\"IsSelected\":true}]}");
         launcher.Login();
         launcher.Do("click MyGames");

@@ -65,9 +65,7 @@ public class PagesTests
     public void APickFromTheGamePageOfAnInstalledUnpickedGamesRow()
     {
         using var launcher = new Launcher();
-        string installed = Path.Combine(launcher.Data, "Bravo_2.1");
-        System.Diagnostics.Process.Start("cp", new[] { "-a", Path.Combine(launcher.ServerData, "games", "Bravo_2.1"), installed }).WaitForExit();
-        launcher.Get<PlatformDirectoryManager>().AddOrUpdateGameDownloadPath("3", installed);
+        launcher.Install("Bravo_2.1", "3");
         launcher.Login();
         launcher.Do("click MyGames", "click MyGamesPage/Bravo/Open", "click GamePage/Select", "click Yes");
         Assert.Equal("selected", launcher.Text("GamePage/Select/Label"));
