@@ -91,6 +91,11 @@ public class MediaCarousel : MonoBehaviour
             Debug.Log("Destroyed");
             previewButtons.Remove(previewButton);
             Destroy(previewButton.gameObject);
+            for (int i = 0; i < previewButtons.Count; i++)
+            {
+                previewButtons[i].Setup(i, this, previewButtons[i].VideoUrl);
+                previewButtons[i].gameObject.name = i.ToString();
+            }
             UpdateCarousel();
             return;
         }

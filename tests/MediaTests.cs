@@ -77,6 +77,42 @@ public class MediaTests
     }
 
     [Fact]
+    public void TheVideoShownAgainAfterAnImageShowsItsClipFromWhereItStopped()
+    {
+        using var launcher = OpenGamePage("Alpha");
+        launcher.Do("click Previews/" + VideoIndex(launcher));
+        var player = launcher.Find("Display/Video").GetComponent<VideoPlayer>();
+        var slider = launcher.Find("VideoSlider").GetComponent<Slider>();
+        Assert.True(launcher.Until(() => player.time > 0.5));
+        launcher.Do("click Next");
+        float saved = slider.value;
+        launcher.Do("click Previews/" + VideoIndex(launcher));
+        Assert.True(launcher.Until(() => player.isPlaying && !launcher.Shows("Display/Video/Loading")));
+        Assert.Equal("trailer.mp4", launcher.Find("Display/Video").GetComponent<RawImage>().texture?.name);
+        Assert.InRange(player.time, saved, saved + 1);
+    }
+
+    [Fact]
+    public void AfterADroppedPreviewEachPreviewShowsTheItemAtItsPlace()
+    {
+        using var launcher = new Launcher();
+        launcher.Login();
+        while (true)
+        {
+            launcher.Do("click Bravo");
+            Engine.Frame();
+            var spawned = Previews(launcher);
+            launcher.Settle();
+            if (System.Array.FindIndex(spawned, p => !Previews(launcher).Contains(p)) is 0 or 1) break;
+            launcher.Do("click GamePage/Close");
+        }
+        launcher.Do("click Previews/1");
+        Assert.Equal("2 of 2", launcher.Text("Carousel/Index"));
+        launcher.Do("click Previews/0");
+        Assert.Equal("1 of 2", launcher.Text("Carousel/Index"));
+    }
+
+    [Fact]
     public void TheVolumeReachesTheListenerAndTheVideoAndMuteRestoresIt()
     {
         using var launcher = OpenGamePage("Alpha");

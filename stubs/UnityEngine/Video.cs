@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's VideoPlayer. Plain: no decoding. Prepare reads the URL on another
 // thread; the next frame after it answers raises prepareCompleted (a 10 second clip at 30 frames a
-// second) or errorReceived. Time advances while playing; setting it raises seekCompleted a frame later.
+// second, in targetTexture when it has one) or errorReceived. Time advances while playing; setting
+// it raises seekCompleted a frame later.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -23,6 +24,7 @@ namespace UnityEngine.Video
         private bool _seekPending;
 
         public string url;
+        public RenderTexture targetTexture;
         public double length { get; private set; }
         public ulong frameCount => (ulong)(length * FrameRate);
         public long frame => (long)(_time * FrameRate);
@@ -67,7 +69,8 @@ namespace UnityEngine.Video
                 {
                     length = ClipSeconds;
                     isPrepared = true;
-                    texture = new Texture2D(16, 9) { name = Path.GetFileName(url) };
+                    texture = targetTexture != null ? targetTexture : new Texture2D(16, 9);
+                    texture.name = Path.GetFileName(url);
                     prepareCompleted?.Invoke(this);
                 }
                 else errorReceived?.Invoke(this, "Cannot read " + url);
