@@ -47,9 +47,7 @@ public class SingleGamepage : MonoBehaviour
     public void Setup(Content content, ExploreItem item = null, MyGameItem recentItem = null)
     {
         _content = content;
-        // The recentItem argument is ignored; the row is always looked up by content, and it is
-        // null when the game has no row.
-        _recentItem = _mygamesPage.GetGameItem(content);
+        _recentItem = recentItem != null ? recentItem : _mygamesPage.GetGameItem(content);
         _recentItem?.SetSingleGamePage();
         RefreshUI();
         _gameName.text = _content.GameName;
@@ -95,6 +93,7 @@ public class SingleGamepage : MonoBehaviour
                 Debug.Log("Add selected game");
                 _selectButton.image.color = _disableColor;
                 _selectButton.GetComponentInChildren<TextMeshProUGUI>().text = "selected";
+                RefreshUI();
             },
             () =>
             {

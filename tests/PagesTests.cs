@@ -69,9 +69,20 @@ public class PagesTests
         launcher.Login();
         launcher.Do("click MyGames", "click MyGamesPage/Bravo/Open", "click GamePage/Select", "click Yes");
         Assert.Equal("selected", launcher.Text("GamePage/Select/Label"));
+        Assert.Equal(Color.white, launcher.Find("GamePage/Play").GetComponent<Image>().color);
         launcher.Do("click GamePage/Close", "click Explore");
         Assert.True(Picked(launcher, "Bravo"));
         Assert.Equal("3+", SavedPicks(launcher));
+    }
+
+    [Fact]
+    public void TheClassroomGamesPageDownloadsIt()
+    {
+        using var launcher = new Launcher();
+        launcher.Login();
+        launcher.Do("click Classroom", "click ClassroomPage/Classroom/Open", "click GamePage/Download", "click Yes");
+        Assert.True(launcher.Until(() => Color.white.Equals(launcher.Find("GamePage/Play").GetComponent<Image>().color)));
+        Assert.True(Directory.Exists(Path.Combine(launcher.Data, "Classroom_3.0")));
     }
 
     [Fact]
