@@ -5,6 +5,7 @@ using System.Linq;
 using ApiServer;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -85,6 +86,16 @@ public sealed class Launcher : IDisposable
     /// <summary>The message of the newest pop-up on the screen.</summary>
     public string LastPopUp() => UnityEngine.Object.FindObjectsOfType(typeof(PopUpText)).Select(p => ((PopUpText)p).GetComponentInChildren<TMP_Text>().text).LastOrDefault();
     public T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>(true);
+    public Color ColorOf(string path) => Find(path).GetComponent<Image>().color;
+
+    /// <summary>Clicks Download on a row or the game page, says Yes to its confirmation, and waits for the outcome's pop-up.</summary>
+    public void Download(string row)
+    {
+        Do("click " + row + "/Download");
+        Assert.Matches("Do you want to download .*\nFile Size: [1-9][0-9]+$", Text("Confirmation(Clone)/Message1"));
+        Do("click Yes");
+        Assert.True(Until(() => LastPopUp() is string text && (text.EndsWith("downloaded") || text.StartsWith("Couldn't"))));
+    }
 
     /// <summary>Puts a served game folder into the data folder and records it, as the installer would; gives its path.</summary>
     public string Install(string folder, string gameNumber)

@@ -3,23 +3,13 @@ using System.IO.Compression;
 using System.Linq;
 using alter.learning;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Download, install, play, update and uninstall, through the rows and the game page.</summary>
 public class InstallTests
 {
     private static string PopUp(Launcher launcher) => launcher.LastPopUp();
-    private static Color ColorOf(Launcher launcher, string path) => launcher.Find(path).GetComponent<Image>().color;
     private static string Saved(Launcher launcher) => File.ReadAllText(Path.Combine(launcher.Data, "gameDownloadPaths.json"));
-
-    private static void Download(Launcher launcher, string row)
-    {
-        launcher.Do("click " + row + "/Download");
-        Assert.Matches("Do you want to download .*\nFile Size: [1-9][0-9]+$", launcher.Text("Confirmation(Clone)/Message1"));
-        launcher.Do("click Yes");
-        Assert.True(launcher.Until(() => PopUp(launcher) is string text && (text.EndsWith("downloaded") || text.StartsWith("Couldn't"))));
-    }
 
     [Fact]
     public void APickedGameDownloadsInstallsAndPlaysWithTheUsersName()
@@ -28,11 +18,11 @@ public class InstallTests
         launcher.Login();
         launcher.Do("toggle Alpha/Select", "click MyGames", "click MyGamesPage/Alpha/Play");
         Assert.Equal("First download to play", PopUp(launcher));
-        Download(launcher, "MyGamesPage/Alpha");
+        launcher.Download("MyGamesPage/Alpha");
         Assert.Equal("Alpha is sucessfully downloaded", PopUp(launcher));
-        Assert.Equal(Color.white, ColorOf(launcher, "MyGamesPage/Alpha/Play"));
-        Assert.Equal(Color.white, ColorOf(launcher, "MyGamesPage/Alpha/Delete"));
-        Assert.NotEqual(Color.white, ColorOf(launcher, "MyGamesPage/Alpha/Download"));
+        Assert.Equal(Color.white, launcher.ColorOf("MyGamesPage/Alpha/Play"));
+        Assert.Equal(Color.white, launcher.ColorOf("MyGamesPage/Alpha/Delete"));
+        Assert.NotEqual(Color.white, launcher.ColorOf("MyGamesPage/Alpha/Download"));
         string folder = Path.Combine(launcher.Data, "Alpha_1.0");
         Assert.Contains(folder, Saved(launcher));
 
@@ -44,7 +34,7 @@ public class InstallTests
         launcher.Restart();
         launcher.WaitForCatalogue();
         launcher.Do("click MyGames");
-        Assert.Equal(Color.white, ColorOf(launcher, "MyGamesPage/Alpha/Play"));
+        Assert.Equal(Color.white, launcher.ColorOf("MyGamesPage/Alpha/Play"));
     }
 
     [Fact]
@@ -57,7 +47,7 @@ public class InstallTests
         launcher.Do("click GamePage/Close", "toggle Bravo/Select", "click MyGames", "click MyGamesPage/Bravo/Download", "click No");
         launcher.Wait(0.3f);
         Assert.False(File.Exists(Path.Combine(launcher.Data, "gameDownloadPaths.json")));
-        Assert.Equal(Color.white, ColorOf(launcher, "MyGamesPage/Bravo/Download"));
+        Assert.Equal(Color.white, launcher.ColorOf("MyGamesPage/Bravo/Download"));
     }
 
     [Fact]
@@ -85,14 +75,14 @@ public class InstallTests
         using var launcher = new Launcher();
         launcher.Login();
         launcher.Do("click Classroom");
-        Download(launcher, "ClassroomPage/Classroom");
+        launcher.Download("ClassroomPage/Classroom");
         launcher.Do("click ClassroomPage/Classroom/Delete", "click Yes");
         Assert.Equal("Classroom is sucessfully removed.", PopUp(launcher));
         Assert.False(Directory.Exists(Path.Combine(launcher.Data, "Classroom_3.0")));
-        Assert.Equal(Color.white, ColorOf(launcher, "ClassroomPage/Classroom/Download"));
+        Assert.Equal(Color.white, launcher.ColorOf("ClassroomPage/Classroom/Download"));
 
         launcher.Do("click Explore", "toggle Alpha/Select", "click MyGames");
-        Download(launcher, "MyGamesPage/Alpha");
+        launcher.Download("MyGamesPage/Alpha");
         launcher.Do("click Explore", "toggle Alpha/Select", "click MyGames");
         Assert.True(launcher.Shows("MyGamesPage/Alpha"));
         launcher.Do("click MyGamesPage/Alpha/Delete", "click Yes");
@@ -109,10 +99,10 @@ public class InstallTests
         launcher.Login();
         Directory.Delete(Path.Combine(launcher.ServerData, "games", "Charlie_1.0"), true);
         launcher.Do("toggle Charlie/Select", "click MyGames");
-        Download(launcher, "MyGamesPage/Charlie");
+        launcher.Download("MyGamesPage/Charlie");
         Assert.Equal("Couldn't download Charlie", PopUp(launcher));
-        Assert.Equal(Color.white, ColorOf(launcher, "MyGamesPage/Charlie/Download"));
-        Assert.NotEqual(Color.white, ColorOf(launcher, "MyGamesPage/Charlie/Play"));
+        Assert.Equal(Color.white, launcher.ColorOf("MyGamesPage/Charlie/Download"));
+        Assert.NotEqual(Color.white, launcher.ColorOf("MyGamesPage/Charlie/Play"));
         Assert.False(launcher.Shows("MyGamesPage/Charlie/Download/Progress"));
     }
 

@@ -103,7 +103,8 @@ public class MediaTests
             Engine.Frame();
             var spawned = Previews(launcher);
             launcher.Settle();
-            if (System.Array.FindIndex(spawned, p => !Previews(launcher).Contains(p)) is 0 or 1) break;
+            var kept = Previews(launcher);
+            if (System.Array.FindIndex(spawned, p => !kept.Contains(p)) is 0 or 1) break;
             launcher.Do("click GamePage/Close");
         }
         launcher.Do("click Previews/1");
@@ -147,7 +148,7 @@ public class MediaTests
         launcher.Do("click Settings", "choose Theme 1");
         Assert.Equal(theme.darkTheme.colorPalette.backgroundColor, camera.backgroundColor);
         Assert.Equal(theme.darkTheme.colorPalette.primaryTextColor, Label());
-        Assert.Equal(theme.darkTheme.colorPalette.backgroundColor, launcher.Find("SettingsPage").GetComponent<Image>().color);
+        Assert.Equal(theme.darkTheme.colorPalette.backgroundColor, launcher.ColorOf("SettingsPage"));
 
         launcher.Restart();
         launcher.WaitForCatalogue();

@@ -69,7 +69,7 @@ public class PagesTests
         launcher.Login();
         launcher.Do("click MyGames", "click MyGamesPage/Bravo/Open", "click GamePage/Select", "click Yes");
         Assert.Equal("selected", launcher.Text("GamePage/Select/Label"));
-        Assert.Equal(Color.white, launcher.Find("GamePage/Play").GetComponent<Image>().color);
+        Assert.Equal(Color.white, launcher.ColorOf("GamePage/Play"));
         launcher.Do("click GamePage/Close", "click Explore");
         Assert.True(Picked(launcher, "Bravo"));
         Assert.Equal("3+", SavedPicks(launcher));
@@ -80,8 +80,9 @@ public class PagesTests
     {
         using var launcher = new Launcher();
         launcher.Login();
-        launcher.Do("click Classroom", "click ClassroomPage/Classroom/Open", "click GamePage/Download", "click Yes");
-        Assert.True(launcher.Until(() => Color.white.Equals(launcher.Find("GamePage/Play").GetComponent<Image>().color)));
+        launcher.Do("click Classroom", "click ClassroomPage/Classroom/Open");
+        launcher.Download("GamePage");
+        Assert.Equal(Color.white, launcher.ColorOf("GamePage/Play"));
         Assert.True(Directory.Exists(Path.Combine(launcher.Data, "Classroom_3.0")));
     }
 
@@ -122,8 +123,8 @@ public class PagesTests
         Assert.False(launcher.Shows("MyGamesPage"));
         Assert.Equal("Alpha", launcher.Text("GamePage/Name"));
         Assert.Equal("selected", launcher.Text("GamePage/Select/Label"));
-        Assert.Equal(Color.white, launcher.Find("GamePage/Download").GetComponent<Image>().color);
-        Assert.NotEqual(Color.white, launcher.Find("GamePage/Play").GetComponent<Image>().color);
+        Assert.Equal(Color.white, launcher.ColorOf("GamePage/Download"));
+        Assert.NotEqual(Color.white, launcher.ColorOf("GamePage/Play"));
         launcher.Do("click Close");
         Assert.True(launcher.Shows("MyGamesPage"));
 
