@@ -54,7 +54,7 @@ public class LoginManager : Singleton<LoginManager>
         if (PlayerPrefs.GetString("userName") != "")
         {
             username.text = PlayerPrefs.GetString("userName");
-            password.text = PlayerPrefs.GetString("userPass");
+            password.text = MacKeychain.Load(username.text);
 
             UserLogin();
         }
@@ -116,6 +116,11 @@ public class LoginManager : Singleton<LoginManager>
     //Get data from API
     public void UserLogin()
     {
+        // A login already on its way is not sent again, so the catalogue is not built twice.
+        if (loadingMessage.activeSelf)
+        {
+            return;
+        }
 
         UserLoginData userData = new UserLoginData
         {
@@ -123,7 +128,8 @@ public class LoginManager : Singleton<LoginManager>
             password = password.text
         };
         PlayerPrefs.SetString("userName", username.text);
-        PlayerPrefs.SetString("userPass", password.text);
+        PlayerPrefs.SetString("userPass", null); // clears the plain text an earlier version kept here
+        MacKeychain.Save(username.text, password.text);
         string json = JsonUtility.ToJson(userData);
         loadingMessage.SetActive(true);
 
@@ -259,6 +265,7 @@ public class LoginManager : Singleton<LoginManager>
     {
         Singleton<SubscriptionManager>.Instance.CheckSubscription(null, UserNickname);
         Debug.LogError($"Failed to get events: {error}");
+        SetActiveSplashScreen(false);
     }
 
     public void OpenURl(string url)
@@ -268,6 +275,7 @@ public class LoginManager : Singleton<LoginManager>
 
     public void LogOut()
     {
+        MacKeychain.Delete(PlayerPrefs.GetString("userName"));
         PlayerPrefs.SetString("userName", null);
         PlayerPrefs.SetString("userPass", null);
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);

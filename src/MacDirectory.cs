@@ -12,7 +12,7 @@ public class MacDirectory : IPlatformDirectory
     {
         if (Directory.Exists(dirPath))
         {
-            if (string.IsNullOrEmpty(SearchForExecutableFile(dirPath)))
+            if (SearchForExecutableFile(dirPath) == "")
             {
                 // If no .app file is found, delete the directory
                 Directory.Delete(dirPath, true);
@@ -40,7 +40,7 @@ public class MacDirectory : IPlatformDirectory
     /// Searches the content's directory for its .app file.
     /// </summary>
     /// <param name="content"> The content to work on. </param>
-    /// <returns> The path to the .app file, if any. Empty otherwise. </returns>
+    /// <returns> The path to the .app file, if any. Empty otherwise; null if the search fails. </returns>
     public string SearchForExecutableFile(Content content)
     {
         return SearchForExecutableFile(content.gameFolder);
@@ -50,7 +50,7 @@ public class MacDirectory : IPlatformDirectory
     /// Searches the folder for the .app file.
     /// </summary>
     /// <param name="folderPath"> The folder to search. </param>
-    /// <returns> The path to the .app file, if any. Empty otherwise. </returns>
+    /// <returns> The path to the .app file, if any. Empty otherwise; null if the search fails. </returns>
     private string SearchForExecutableFile(string folderPath)
     {
         if (!Directory.Exists(folderPath))
@@ -71,7 +71,7 @@ public class MacDirectory : IPlatformDirectory
         }
         catch
         {
-            return "";
+            return null;
         }
     }
 

@@ -68,7 +68,7 @@ public class MacFileManager
                 writer.WriteLine($"    echo \"Deleting existing app directory...\";");
                 writer.WriteLine($"    rm -rf {quotedDestination};");
                 writer.WriteLine($"else");
-                writer.WriteLine($"    echo \"App does not exist at: {{destinationAppPath}}\";");
+                writer.WriteLine($"    echo \"App does not exist at: \"{quotedDestination};");
                 writer.WriteLine($"    exit 1;");
                 writer.WriteLine($"fi");
             }
@@ -128,8 +128,10 @@ public class MacFileManager
             {
                 process.StartInfo = startInfo;
                 process.Start();
+                // Standard error is read alongside, so neither pipe fills while the other is read.
+                var errorRead = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
+                string error = errorRead.Result;
                 process.WaitForExit();
 
                 if (!string.IsNullOrEmpty(error))

@@ -90,7 +90,8 @@ public class MediaCarousel : MonoBehaviour
         {
             Debug.Log("Destroyed");
             previewButtons.Remove(previewButton);
-            Destroy(previewButton.gameObject);
+            if (previewButton != null)
+                Destroy(previewButton.gameObject);
             for (int i = 0; i < previewButtons.Count; i++)
             {
                 previewButtons[i].Setup(i, this, previewButtons[i].VideoUrl);
@@ -123,6 +124,8 @@ public class MediaCarousel : MonoBehaviour
     /// </summary>
     public void NextItem()
     {
+        if (previewButtons.Count == 0)
+            return;
         currentIndex = (currentIndex + 1) % previewButtons.Count;
         UpdateCarousel();
     }
@@ -132,6 +135,8 @@ public class MediaCarousel : MonoBehaviour
     /// </summary>
     public void PreviousItem()
     {
+        if (previewButtons.Count == 0)
+            return;
         currentIndex = (currentIndex - 1 + previewButtons.Count) % previewButtons.Count;
         UpdateCarousel();
     }

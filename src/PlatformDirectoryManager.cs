@@ -44,9 +44,17 @@ public class PlatformDirectoryManager : Singleton<PlatformDirectoryManager>
         if (File.Exists(_gameDownloadPathsFilePath))
         {
             string json = File.ReadAllText(_gameDownloadPathsFilePath);
-            // A file holding only "null" deserializes to null, so it is replaced with an empty
-            // list; malformed JSON throws.
-            gameDownloadPaths = JsonConvert.DeserializeObject<GameDownloadPathList>(json);
+            // A file holding only "null", or malformed JSON, gives null, so it is replaced with an
+            // empty list.
+            try
+            {
+                gameDownloadPaths = JsonConvert.DeserializeObject<GameDownloadPathList>(json);
+            }
+            catch (JsonException ex)
+            {
+                Debug.LogError("Failed to read the saved paths. Error: " + ex.Message);
+                gameDownloadPaths = null;
+            }
             if (gameDownloadPaths == null)
             {
                 gameDownloadPaths = new GameDownloadPathList();

@@ -89,7 +89,14 @@ public class SingleGamepage : MonoBehaviour
         {
             ShowConfirmationPopup("Do you want to add " + _content.GameName + " to your subscription?.", "Note: Games can't be changed until the subscription renews.", () =>
             {
-                _exploreItem.ForceToggleOn();
+                if (_exploreItem != null)
+                {
+                    _exploreItem.ForceToggleOn();
+                }
+                else
+                {
+                    Singleton<DownloadController>.Instance.AddSelectedGame(_content);
+                }
                 Debug.Log("Add selected game");
                 _selectButton.image.color = _disableColor;
                 _selectButton.GetComponentInChildren<TextMeshProUGUI>().text = "selected";

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Returns the first T in the scene and creates one when none exists. It returns null once the
-/// application is quitting or after any T has been destroyed.
+/// application is quitting or after the instance has been destroyed.
 /// </summary>
 public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -86,8 +86,11 @@ public abstract class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     }
     private void OnDestroy()
     {
-        // Any destroyed instance, including a discarded duplicate, sets the flag, so Instance
-        // returns null until an instance's OnEnable runs again.
-        _isApplicationQuitting = true;
+        // Only the instance itself sets the flag, not a discarded duplicate, so Instance returns
+        // null until an instance's OnEnable runs again.
+        if (_instance == this)
+        {
+            _isApplicationQuitting = true;
+        }
     }
 }

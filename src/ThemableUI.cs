@@ -88,6 +88,7 @@ public class ThemableUI : MonoBehaviour, IThemeObserver
             return;
         }
 
+        _theme = theme;
         Color colorToApply = GetColorFromPalette(theme.colorPalette);
 
         if (imageElement != null)

@@ -159,7 +159,7 @@ public class VideoPlayerController : MonoBehaviour
         }
 
         // Explicit time-based polling for buffering detection
-        if (Time.time - _lastCheckedTime > 0.2f && isPlaying)
+        if (Time.time - _lastCheckedTime > 0.2f && isPlaying && !isDragging)
         {
             _lastCheckedTime = Time.time;
 

@@ -31,11 +31,13 @@ public class DirectoryTests
         Assert.Empty(Saved(launcher));
     }
 
-    [Fact]
-    public void AFileHoldingNullGivesAnEmptyList()
+    [Theory]
+    [InlineData("null")]
+    [InlineData("{\"Paths\":[{\"GameNumber\":\"2\",")]
+    public void AFileHoldingNullOrBrokenJsonGivesAnEmptyList(string json)
     {
         using var launcher = new Launcher(scene: false);
-        File.WriteAllText(Path.Combine(launcher.Data, "gameDownloadPaths.json"), "null");
+        File.WriteAllText(Path.Combine(launcher.Data, "gameDownloadPaths.json"), json);
         NewManager().AddOrUpdateGameDownloadPath("2", "/games/Alpha_1.0");
         Assert.Single(Saved(launcher));
     }

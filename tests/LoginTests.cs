@@ -59,6 +59,7 @@ public class LoginTests
     {
         using var launcher = new Launcher();
         launcher.Login();
+        Assert.DoesNotContain("silver-pass", File.ReadAllText(Path.Combine(launcher.Home, "prefs.json")));
         launcher.Restart();
         launcher.WaitForCatalogue();
 
@@ -69,6 +70,26 @@ public class LoginTests
         launcher.Restart();
         launcher.Wait(1);
         Assert.True(launcher.Shows("LoginPanel"));
+    }
+
+    [Fact]
+    public void ALoginSubmittedAgainWhileItRunsBuildsTheCatalogueOnce()
+    {
+        using var launcher = new Launcher();
+        launcher.Do("type Username silver", "type Password silver-pass", "click LoginButton", "key Return");
+        launcher.WaitForCatalogue();
+        Assert.Equal(4, launcher.Find("ExplorePage/Items").transform.childCount);
+    }
+
+    [Fact]
+    public void ASavedLoginWhoseEventsFailStillHidesTheSplash()
+    {
+        using var launcher = new Launcher();
+        launcher.Login();
+        File.Delete(Path.Combine(launcher.ServerData, "subscriptions.json"));
+        launcher.Restart();
+        launcher.WaitForCatalogue();
+        Assert.False(launcher.Shows("Splash"));
     }
 
     [Theory]

@@ -162,15 +162,16 @@ public class PagesTests
     }
 
     [Fact]
-    public void ABrokenPicksFileEmptiesTheDataFolderAndBuildsTheSceneAgain()
+    public void ABrokenPicksFileIsDeletedAndTheSceneBuiltAgain()
     {
         using var launcher = new Launcher();
         File.WriteAllText(Path.Combine(launcher.Data, "silver_localContentData.json"), "{broken");
-        File.WriteAllText(Path.Combine(launcher.Data, "other.txt"), "kept until the reload");
+        File.WriteAllText(Path.Combine(launcher.Data, "other.txt"), "kept");
         var firstScene = launcher.Get<DownloadController>();
         launcher.Login();
         Assert.True(launcher.Until(() => firstScene == null && launcher.Shows("ExplorePage/Items/Delta")));
-        Assert.False(File.Exists(Path.Combine(launcher.Data, "other.txt")));
+        Assert.False(File.Exists(Path.Combine(launcher.Data, "silver_localContentData.json")));
+        Assert.True(File.Exists(Path.Combine(launcher.Data, "other.txt")));
         launcher.Settle();
         Assert.Equal("0 of 12 games selected", launcher.Text("ExplorePage/Info"));
     }

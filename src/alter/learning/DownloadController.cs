@@ -25,6 +25,7 @@ namespace alter.learning
         public string RootPath;
         private string
             userIdentifier;
+        private string _localDataFileName;
 
         private void Start()
         {
@@ -41,8 +42,7 @@ namespace alter.learning
         {
             userIdentifier = Value;
             RootPath = Application.persistentDataPath;
-            // Rebuilt from the current field value, so a second call prefixes the user again onto
-            // the already combined path.
+            // Built from the file name the field first held, so a second call gives the same path.
             LocalDataPath = GetLocalDataFullPath();
             // An inactive subscription deletes the saved picks but still requests the catalogue
             // below.
@@ -168,9 +168,8 @@ namespace alter.learning
             catch (Exception ex)
             {
                 Debug.LogError("Failed to load local data. Error: " + ex.Message);
-                // A load failure empties the whole persistent data folder, not only this file,
-                // then reloads the scene.
-                EmptyFolder(Application.persistentDataPath);
+                // A load failure deletes this file, then reloads the scene.
+                File.Delete(LocalDataPath);
                 SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
             }
 
@@ -301,7 +300,8 @@ namespace alter.learning
         /// </summary>
         private string GetLocalDataFullPath()
         {
-            var path = userIdentifier + "_" + LocalDataPath;
+            _localDataFileName ??= LocalDataPath;
+            var path = userIdentifier + "_" + _localDataFileName;
             return Path.Combine(
                 Application.persistentDataPath,
                 path);
