@@ -28,7 +28,7 @@ public class InstallTests
 
         launcher.Do("click MyGamesPage/Alpha/Play");
         string record = Path.Combine(folder, "Alpha.app", "Contents", "MacOS", "launched.txt");
-        Assert.True(launcher.Until(() => File.Exists(record)));
+        Assert.True(launcher.Until(() => File.Exists(record) && new FileInfo(record).Length > 0));
         Assert.Equal("silver silver-pass", File.ReadAllText(record).Trim());
 
         launcher.Restart();

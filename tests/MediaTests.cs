@@ -14,6 +14,8 @@ public class MediaTests
         launcher.Login();
         launcher.Do("click " + game);
         launcher.Settle();
+        // A preview that loads late shows its item again, which would restart a video under test.
+        Assert.True(launcher.Until(() => Previews(launcher).All(p => p.Sprite != null)));
         return launcher;
     }
 
