@@ -21,7 +21,7 @@ namespace alter.learning
             AlterGames = desc ? AlterGames.OrderByDescending(game => game.GameName).ToList() : AlterGames.OrderBy(game => game.GameName).ToList();
             // Sorts largest first by download size, which is zero until the size callbacks fill it
             // in.
-            Swevensville = Swevensville.OrderByDescending(bytes => bytes.downloadSize).ToList();
+            Swevensville = Swevensville.OrderByDescending(entry => entry.downloadSize).ToList();
         }
 
         public enum ItemControllerComponents

@@ -23,8 +23,7 @@ namespace alter.learning
         [SerializeField] private Dictionary<string, LocalContentData> _localDataDict;
         [SerializeField] private PlatformDirectoryManager _gameDirectoryManager;
         public string RootPath;
-        private string
-            userIdentifier;
+        private string userIdentifier;
         private string _localDataFileName;
 
         private void Start()
@@ -38,9 +37,9 @@ namespace alter.learning
             SubscriptionManager.Instance.SubscriptionChecked += FetchData;
         }
 
-        private void FetchData(bool active, string Value)
+        private void FetchData(bool active, string nickname)
         {
-            userIdentifier = Value;
+            userIdentifier = nickname;
             RootPath = Application.persistentDataPath;
             // Built from the file name the field first held, so a second call gives the same path.
             LocalDataPath = GetLocalDataFullPath();
@@ -61,8 +60,7 @@ namespace alter.learning
 
         private string Authenticate(string username, string password)
         {
-            string
-                auth = username + ":" + password;
+            string auth = username + ":" + password;
             auth = Convert.ToBase64String(Encoding.GetEncoding("ISO-8859-1").GetBytes(auth));
             auth = "Basic " + auth;
             return auth;
