@@ -159,7 +159,7 @@ public class SingleGamepage : MonoBehaviour
             _downloadButonUI.SetColor(_disableColor);
         }
 
-        if (false == _content.IsDownloaded || false == _content.IsSelected || _content.IsUpdateAvailable)
+        if (!_content.IsDownloaded || !_content.IsSelected || _content.IsUpdateAvailable)
         {
             _playBtnUI.SetColor(_disableColor);
             _playBtnUI.SetActiveUpdateIndicator(_content.IsUpdateAvailable);
@@ -185,8 +185,7 @@ public class SingleGamepage : MonoBehaviour
 
     public void PlayBtn()
     {
-        var tempGameItem = GetRecentItem();
-        if (tempGameItem == null)
+        if (GetRecentItem() == null)
         {
             ShowPopupMessage("Please add game to your subscription first.");
             return;
@@ -196,8 +195,7 @@ public class SingleGamepage : MonoBehaviour
     }
     public void DownloadBtn()
     {
-        var tempGameItem = GetRecentItem();
-        if (tempGameItem == null)
+        if (GetRecentItem() == null)
         {
             ShowPopupMessage("Please add game to your subscription first.");
             return;
@@ -209,8 +207,7 @@ public class SingleGamepage : MonoBehaviour
 
     public void DeleteBtn()
     { 
-        var tempGameItem = GetRecentItem();
-        if (tempGameItem == null)
+        if (GetRecentItem() == null)
         {
             ShowPopupMessage("Please add game to your subscription first.");
             return;
