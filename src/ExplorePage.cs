@@ -28,7 +28,7 @@ public class ExplorePage : MonoBehaviour
         return item;
     }
 
-    public ExploreItem GetExploreItemByIndex(Content content)
+    public ExploreItem GetExploreItem(Content content)
     {
         return _exploreItems.TryGetValue(content.gameNumber, out var item) ? item : null;
     }

@@ -115,7 +115,7 @@ namespace alter.learning
             SubscriptionManager.Instance.SelectedItemsCount++;
             UpdateContentSelection(content, true);
             // Fetched before the page update so it can be handed to the owned-games page.
-            var exploreItem = _explorePage.GetExploreItemByIndex(content);
+            var exploreItem = _explorePage.GetExploreItem(content);
             _explorePage.UpdateInformation(SubscriptionManager.Instance.MaxSelectedItems,
                 SubscriptionManager.Instance.SelectedItemsCount);
             // Downloaded games are already shown on the owned-games page by ProcessContent, so
