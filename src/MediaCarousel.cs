@@ -233,11 +233,11 @@ public class MediaCarousel : MonoBehaviour
         float progress = lastIndex > 0 ? (float)currentIndex / lastIndex : 0f;
         float anchoredX = Mathf.Lerp(_offset, -_offset, progress);
 
-        float isLeftOffScreen = viewportLeft - buttonLeft;
-        float isRightOffScreen = buttonRight - viewportRight;
+        float leftOverflow = viewportLeft - buttonLeft;
+        float rightOverflow = buttonRight - viewportRight;
 
         // Trigger scroll only if partially off-screen
-        if (isLeftOffScreen > 0 || isRightOffScreen > 0)
+        if (leftOverflow > 0 || rightOverflow > 0)
         {
             containerRect.anchoredPosition = new Vector2(anchoredX, containerRect.anchoredPosition.y);
         }
