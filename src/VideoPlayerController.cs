@@ -310,7 +310,7 @@ public class VideoPlayerController : MonoBehaviour
         videoPlayer.Pause();
         // The slider value is stored instead of videoPlayer.time, so the position reflects the
         // last slider update.
-        savedTime = ((float)progressSlider.value);
+        savedTime = progressSlider.value;
         VolumeManager.OnVolumeChanged -= UpdateVolume;
     }
 }
