@@ -328,7 +328,7 @@ public class MyGameItem : MonoBehaviour
 
     public Transform GetTopParent(Transform child)
     {
-        Transform current = child.transform;
+        Transform current = child;
 
         // Traverse up the hierarchy until reaching the top parent
         while (current.parent != null)
